@@ -199,7 +199,7 @@ namespace DiskAudit
         public static extern int SHGetDesktopFolder(ref IntPtr ppshf);
 
         [DllImport("shell32.dll", EntryPoint = "SHGetSpecialFolderLocation")]
-        public static extern int SHGetSpecialFolderLocation(int hwndOwner,
+        public static extern int SHGetSpecialFolderLocation(IntPtr hwndOwner,
                                                             int nFolder,
                                                             ref IntPtr ppidl);
 
