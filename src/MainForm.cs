@@ -163,8 +163,10 @@ namespace DiskAudit
 			m_dataViewSorter.Comparers[3] = new NumericComparer();
 			m_dataViewSorter.Comparers[4] = new NumericComparer();
 			m_dataViewSorter.Comparers[5] = new NumericComparer();
-			// The initial sort is on the size column, index 3.
-			m_dataViewSorter.SetSorting(3, false);
+			// The initial sort is on the size column, index 3. It needs the list's handle, so it
+			// waits for the form to load: under Mono a list whose handle is made before its
+			// panel's stays outside the window once hidden.
+			Load += delegate { m_dataViewSorter.SetSorting(3, false); };
 
 			// numeric column: total capacity
 			m_driveViewSorter = new ListViewSorter(driveView);
