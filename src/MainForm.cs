@@ -442,7 +442,7 @@ namespace DiskAudit
 						itemItem.SubItems.Add(hasCapacity ? (fileSize * diskPercentage).ToString("0.00") : "?");
 						itemItem.SubItems.Add(GetAuditDate(child));
 						itemItem.Group = groupItems;
-						totalFolders += child.TotalFolderCount;
+						totalFolders += child.TotalFolderCount + 1;
 						totalFiles += child.TotalFileCount;
 						totalSize += fileSize;
 						nodeItems[i] = itemItem;
