@@ -1166,8 +1166,8 @@ namespace DiskAudit
         /// <param name="e">Arguments sent with this notification.</param>
         private void onIdle(object sender, EventArgs e)
         {
-            // The up button is disabled at the root, whose node has no parent.
-            upButton.Enabled = (treeView.SelectedNode.Parent != null);
+            // The up button is disabled when nothing is selected, and at the root, whose node has no parent.
+            upButton.Enabled = (treeView.SelectedNode != null) && (treeView.SelectedNode.Parent != null);
             bool enabled = !nodeWorker.IsBusy && (treeView.SelectedNode != null);
             refreshButton.Enabled = enabled;
 			refreshToolStripMenuItem.Enabled = enabled;
