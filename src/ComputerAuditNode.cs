@@ -240,9 +240,9 @@ namespace DiskAudit
         /// </summary>
         protected override void DoClear()
         {
-            // This throws a NullReferenceException if the drive list was never built, because
             // m_drives is null until Drives or ReadXml fills it.
-            m_drives.Clear();
+            if (m_drives != null)
+                m_drives.Clear();
             m_drives = null;
             // Clearing also replaces any name loaded from XML with the live shell name.
             SetName();

@@ -181,9 +181,10 @@ namespace DiskAudit
         /// </summary>
         protected override void DoClear()
         {
-            // This throws if the node was never indexed, because m_subFolders is null in that
-            // state. The local counts are kept, but AnalyseFiles resets them before recounting.
-            m_subFolders.Clear();
+            // m_subFolders is null if the node was never indexed. The local counts are kept, but
+            // AnalyseFiles resets them before recounting.
+            if (m_subFolders != null)
+                m_subFolders.Clear();
             m_subFolders = null;
             m_analysedFiles = false;
         }

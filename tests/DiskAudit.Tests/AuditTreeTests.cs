@@ -87,6 +87,13 @@ namespace DiskAudit.Tests
                 Assert.Equal(1UL, root.TotalFolderCount);
             }
 
+            using (TempFolder temp = new TempFolder())
+            {
+                // nodes that were never indexed can be cleared too
+                new DirectoryAuditNode(new DirectoryInfo(temp.Path)).Clear();
+                new ComputerAuditNode("Snapshot").Clear();
+            }
+
             ComputerAuditNode computer = new ComputerAuditNode();
             DriveAuditNode drive = RootDrive(computer);
             computer.RefreshDrives();
