@@ -83,7 +83,10 @@ namespace DiskAudit
 			{
 				ListViewItem itemX = x as ListViewItem;
 				ListViewItem itemY = y as ListViewItem;
-				result = m_columnComparers[m_columnIndex].Compare(itemX.SubItems[m_columnIndex].Text, itemY.SubItems[m_columnIndex].Text);
+				// An item with fewer sub-items than the column index counts as an empty cell.
+				string textX = m_columnIndex < itemX.SubItems.Count ? itemX.SubItems[m_columnIndex].Text : "";
+				string textY = m_columnIndex < itemY.SubItems.Count ? itemY.SubItems[m_columnIndex].Text : "";
+				result = m_columnComparers[m_columnIndex].Compare(textX, textY);
 				if (m_listView.Sorting == SortOrder.Descending)
 					result = -result;
 			}

@@ -42,5 +42,22 @@ namespace DiskAudit.Tests
                 Assert.Equal(new[] { "A", "b", "C" }, Column(list, 0));
             }
         }
+
+        [Fact]
+        public void AnItemWithoutTheColumnSortsAsAnEmptyCell()
+        {
+            using (ClickableListView list = new ClickableListView())
+            {
+                list.Columns.Add("Name");
+                list.Columns.Add("Size");
+                list.Items.Add(new ListViewItem(new[] { "b", "9" }));
+                list.Items.Add(new ListViewItem("a"));
+                ListViewSorter sorter = new ListViewSorter(list);
+                sorter.Comparers[1] = new NumericComparer();
+
+                list.ClickColumn(1);
+                Assert.Equal(new[] { "a", "b" }, Column(list, 0));
+            }
+        }
     }
 }
