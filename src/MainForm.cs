@@ -593,6 +593,9 @@ namespace DiskAudit
 				string currentPath = null;
 				foreach (string breakdown in pathBreakdown)
 				{
+					// an empty segment, as after a trailing separator, adds no level
+					if (breakdown.Length == 0)
+						continue;
 					// build up the cumulative path for each level
 					currentPath = currentPath == null ? breakdown : Path.Combine(currentPath, breakdown);
 					nodeSequence.Add(currentPath);

@@ -62,6 +62,20 @@ namespace DiskAudit.Tests
         }
 
         [Fact]
+        public void APathEndingInASeparatorIsFound()
+        {
+            using (TempFolder temp = new TempFolder())
+            using (MainForm form = CreateForm())
+            {
+                MethodInfo getTreeNode = typeof(MainForm).GetMethod("GetTreeNode", Private, null, new[] { typeof(string) }, null);
+
+                TreeNode node = (TreeNode)getTreeNode.Invoke(form, new object[] { temp.Path + Path.DirectorySeparatorChar });
+
+                Assert.Equal(temp.Path, ((AuditNode)node.Tag).FullPath);
+            }
+        }
+
+        [Fact]
         public void WithNothingSelectedTheCommandsAreOff()
         {
             using (MainForm form = CreateForm())
