@@ -1045,8 +1045,10 @@ namespace DiskAudit
 		/// <param name="e">Empty arguments associated with this event.</param>
 		private void aboutToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
-			AboutBox aboutBox = new AboutBox();
-			aboutBox.ShowDialog(this);
+			using (AboutBox aboutBox = new AboutBox())
+			{
+				aboutBox.ShowDialog(this);
+			}
 		}
 
         /// <summary>
