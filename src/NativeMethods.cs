@@ -10,9 +10,9 @@ namespace DiskAudit
         #region Constants and Enumerated Types
 
         /// <summary>
-        /// The shell structure below still reserves 256 characters for display names.
+        /// The shell structure below reserves MAX_PATH characters for display names.
         /// </summary>
-        public const int MAX_PATH = 256;
+        public const int MAX_PATH = 260;
 
         // Return Code
         public const int S_OK = 0;
@@ -136,9 +136,9 @@ namespace DiskAudit
             public int iIcon;
             public uint dwAttributes;
             /// <summary>
-            /// A fixed 256-character buffer is marshalled inline; a longer display name is cut off.
+            /// A fixed 260-character buffer is marshalled inline; a longer display name is cut off.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
             public string szDisplayName;
             /// <summary>
             /// Keep SizeConst in line with NAMESIZE.
@@ -193,7 +193,7 @@ namespace DiskAudit
                                                  int nFolder,
                                                  IntPtr hToken,
                                                  uint dwFlags,
-                                                 string pszPath);
+                                                 StringBuilder pszPath);
 
         [DllImport("shell32.dll", EntryPoint = "SHGetDesktopFolder")]
         public static extern int SHGetDesktopFolder(ref IntPtr ppshf);
@@ -293,7 +293,7 @@ namespace DiskAudit
             int CompareIDs(IntPtr lParam, IntPtr pidl1, IntPtr pidl2);
 
             [PreserveSig]
-            int CreateViewObject(IntPtr hwndOwner, Guid riid, ref IntPtr ppv);
+            int CreateViewObject(IntPtr hwndOwner, ref Guid riid, ref IntPtr ppv);
 
             [PreserveSig]
             int GetAttributesOf(uint cidl,

@@ -20,7 +20,7 @@ typedef struct {
     void *hIcon;
     int iIcon;
     unsigned dwAttributes;
-    char szDisplayName[256];
+    char szDisplayName[260];
     char szTypeName[80];
 } SHFILEINFO;
 
