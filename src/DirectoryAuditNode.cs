@@ -338,6 +338,7 @@ namespace DiskAudit
                                 // file is compressed
                                 // use the actual size as reported by windows
                                 estSize = NativeMethods.GetCompressedFileSize(file.FullName, out sizeHigh);
+                                estSize += (ulong)sizeHigh << 32;
                             }
                         }
                         else

@@ -308,6 +308,7 @@ namespace DiskAudit
 							{
 								// file is compressed; find actual size on media
 								size = NativeMethods.GetCompressedFileSize(info.FullName, out highOrder);
+								size += (ulong)highOrder << 32;
 							}
 						}
 						m_localFileSize += size;
