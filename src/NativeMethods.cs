@@ -136,9 +136,9 @@ namespace DiskAudit
             public int iIcon;
             public uint dwAttributes;
             /// <summary>
-            /// A fixed 260-character buffer is marshalled inline; a longer display name is cut off.
+            /// A fixed MAX_PATH-character buffer is marshalled inline; a longer display name is cut off.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
             public string szDisplayName;
             /// <summary>
             /// Keep SizeConst in line with NAMESIZE.

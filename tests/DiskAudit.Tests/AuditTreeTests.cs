@@ -85,14 +85,11 @@ namespace DiskAudit.Tests
                 Assert.False(root.HasBuiltInformation);
                 Assert.Equal(3UL, root.TotalFileCount);
                 Assert.Equal(1UL, root.TotalFolderCount);
-            }
 
-            using (TempFolder temp = new TempFolder())
-            {
                 // nodes that were never indexed can be cleared too
                 new DirectoryAuditNode(new DirectoryInfo(temp.Path)).Clear();
-                new ComputerAuditNode("Snapshot").Clear();
             }
+            new ComputerAuditNode("Snapshot").Clear();
 
             ComputerAuditNode computer = new ComputerAuditNode();
             DriveAuditNode drive = RootDrive(computer);
