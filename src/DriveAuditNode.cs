@@ -83,7 +83,7 @@ namespace DiskAudit
 			{
 				// Read before ReadStartElement, which moves past the element; an empty element has
 				// no end tag to consume.
-				bool disjunct = reader.IsEmptyElement;
+				bool isEmpty = reader.IsEmptyElement;
 				ReadXmlAttributes(reader);
 				m_displayName = reader["name"];
 				string device = reader["device"];
@@ -119,12 +119,12 @@ namespace DiskAudit
 				reader.ReadStartElement();
 				if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "folders")
 				{
-					bool subDisjunct = reader.IsEmptyElement;
-					bool subIndexed = (reader["indexed"] == "yes");
+					bool isFoldersEmpty = reader.IsEmptyElement;
+					bool isIndexed = (reader["indexed"] == "yes");
 					reader.ReadStartElement();
 					// When indexed is "no" m_folders stays null, so Directories will scan the
 					// drive again on first access.
-					if (subIndexed)
+					if (isIndexed)
 					{
 						m_folders = new ArrayList();
 						while (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "folder")
@@ -134,12 +134,12 @@ namespace DiskAudit
 							m_folders.Add(entry);
 						}
 					}
-					if (!subDisjunct)
+					if (!isFoldersEmpty)
 						reader.ReadEndElement();
 				}
 				else
 					throw new XmlException();
-				if (!disjunct)
+				if (!isEmpty)
 					reader.ReadEndElement();
 			}
 			else
