@@ -255,10 +255,10 @@ namespace DiskAudit
         {
             get
             {
-                ulong fileCount;
+                ulong folderCount;
                 lock (m_lock)
                 {
-                    fileCount = 0;
+                    folderCount = 0;
                     // Monitor locks are re-entrant, so reading Children and recursing into
                     // children while holding this lock is allowed. Each child takes only its own
                     // lock. The count is the direct children plus all their descendants. For
@@ -268,10 +268,10 @@ namespace DiskAudit
                         // The + 1 counts the child itself on top of everything beneath it. Reading
                         // Children on a directory indexes its sub-folders, so this walks and
                         // indexes the whole subtree.
-                        fileCount += (child.TotalFolderCount + 1);
+                        folderCount += (child.TotalFolderCount + 1);
                     }
                 }
-                return fileCount;
+                return folderCount;
             }
         }
 
