@@ -316,7 +316,7 @@ namespace DiskAudit
                     // gives 4096. The multiply is done in uint before widening. If
                     // GetDiskFreeSpace fails, the outputs may be 0, and the division below then
                     // throws, leaving the totals at whatever was counted so far.
-                    ulong clusterSize = (ulong)(sectorsPerCluster * bytesPerSector);
+                    ulong clusterSize = sectorsPerCluster * bytesPerSector;
 
                     ulong fileLength, estSize;
                     uint sizeHigh;

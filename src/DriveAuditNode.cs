@@ -289,7 +289,7 @@ namespace DiskAudit
 					uint sectorsPerCluster, bytesPerSector, freeClusters, totalClusters;
 					NativeMethods.GetDiskFreeSpace(rootPath, out sectorsPerCluster, out bytesPerSector, out freeClusters, out totalClusters);
 					// Example: 8 sectors per cluster of 512 bytes gives 4096 bytes per cluster.
-					ulong bytesPerCluster = (ulong)(sectorsPerCluster * bytesPerSector);
+					ulong bytesPerCluster = sectorsPerCluster * bytesPerSector;
 					FileInfo[] files = m_driveInfo.RootDirectory.GetFiles();
 					ulong size;
 					uint highOrder;

@@ -423,7 +423,7 @@ namespace DiskAudit
 				// The same factor approach applies to disk capacity. Example: a 1,000,000-byte
 				// drive gives 0.0001, so a 250,000-byte folder shows 25.00. The factor is only
 				// used when hasCapacity is true, which excludes unknown and zero capacities.
-				float diskPercentage = hasCapacity ? (100.0f / (float)driveNode.Capacity) : 0;
+				float diskPercentage = hasCapacity ? (100.0f / driveNode.Capacity) : 0;
 
 				ArrayList children = item.Children;
 				if (children.Count > 0)

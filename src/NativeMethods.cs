@@ -140,10 +140,7 @@ namespace DiskAudit
             /// </summary>
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
             public string szDisplayName;
-            /// <summary>
-            /// Keep SizeConst in line with NAMESIZE.
-            /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = NAMESIZE)]
             public string szTypeName;
             public const int NAMESIZE = 80;
         }
