@@ -176,7 +176,6 @@ namespace DiskAudit
 			statusProgressBar.Visible = false;
 
 			// set up the tree with the initial situation
-			Snapshot s;
 			string openFile = "";
 			string openPath = "";
 			string[] args = Environment.GetCommandLineArgs();
@@ -203,7 +202,7 @@ namespace DiskAudit
 			{
 				try
 				{
-                    s = new Snapshot();
+                    Snapshot s = new Snapshot();
 					SetNewRoot(s.Load(openFile));
 				}
 				catch (Exception)

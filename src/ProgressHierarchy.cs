@@ -43,8 +43,7 @@ namespace DiskAudit
                     {
                         foreach (ProgressHierarchy child in m_children)
                         {
-                            float childProgress = child.Progress;
-                            childrenProgress += childProgress / numChildren;
+                            childrenProgress += child.Progress / numChildren;
                         }
                     }
 
