@@ -432,19 +432,19 @@ namespace DiskAudit
 					foreach (AuditNode child in children)
 					{
 						ulong fileSize = child.TotalFileSize;
-                        ListViewItem itemItem = new ListViewItem(child.DisplayName, child.ImageIndex);
-						itemItem.Tag = child;
-						itemItem.SubItems.Add(child.TotalFolderCount.ToString());
-						itemItem.SubItems.Add(child.TotalFileCount.ToString());
-						itemItem.SubItems.Add(m_currentSizeFormat.GetSizeString(fileSize));
-						itemItem.SubItems.Add((fileSize * sizePercentage).ToString("0.00"));
-						itemItem.SubItems.Add(hasCapacity ? (fileSize * diskPercentage).ToString("0.00") : "?");
-						itemItem.SubItems.Add(GetAuditDate(child));
-						itemItem.Group = groupItems;
+                        ListViewItem childItem = new ListViewItem(child.DisplayName, child.ImageIndex);
+						childItem.Tag = child;
+						childItem.SubItems.Add(child.TotalFolderCount.ToString());
+						childItem.SubItems.Add(child.TotalFileCount.ToString());
+						childItem.SubItems.Add(m_currentSizeFormat.GetSizeString(fileSize));
+						childItem.SubItems.Add((fileSize * sizePercentage).ToString("0.00"));
+						childItem.SubItems.Add(hasCapacity ? (fileSize * diskPercentage).ToString("0.00") : "?");
+						childItem.SubItems.Add(GetAuditDate(child));
+						childItem.Group = groupItems;
 						totalFolders += child.TotalFolderCount + 1;
 						totalFiles += child.TotalFileCount;
 						totalSize += fileSize;
-						nodeItems[i] = itemItem;
+						nodeItems[i] = childItem;
 						++i;
 					}
 					dataView.Items.AddRange(nodeItems);
